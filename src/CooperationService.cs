@@ -70,7 +70,7 @@ namespace daldenia.PSXDTV.CoopService
     }
   }
 
-  public class CooperationException : System.ServiceModel.FaultException
+  public class CooperationException : FaultException
   {
     public CooperationException(string msg)
       : base(msg)
